@@ -417,6 +417,12 @@ public class AirPlaneController : MonoBehaviour
         }
     }
 
+    private void OnCollisionEnter(Collision col)
+    {
+        if (cbDamaged != null)
+            cbDamaged();
+    }
+
     public void OnEngineSliderChanged(float val)
     {
         foreach (var rotor in rotors)
