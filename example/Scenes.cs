@@ -205,7 +205,10 @@ public static class Scenes
             airport.landZone = Trigger("LandZone", a, "Destination");
             airport.arrowPlaceLanding = Node("ArrowPlaceLanding", a).transform;
             airport.arrowPlaceCarParking = Node("ArrowPlaceCarParking", a).transform;
-            Set(airport, "carPlaces", new[] { Node("CarPlace0", a).transform, Node("CarPlace1", a).transform });
+            Transform[] places = { Node("CarPlace0", a).transform, Node("CarPlace1", a).transform };
+            places[1].localPosition = new Vector3(0, 0, 10);
+            places[1].localRotation = Quaternion.Euler(0, 90, 0);
+            Set(airport, "carPlaces", places);
             airport.carDestination = Trigger("CarDestination", a, "Destination");
         }
         Set(game, "airports", airports);
