@@ -477,7 +477,7 @@ public class GameController : MonoBehaviour {
         plane.Place(airports[mission.finishPointIndex].planeSpawn.transform);
 
         currentCar.transform.position = plane.transform.TransformPoint(carPositionInPlane);
-        currentCar.transform.forward = plane.transform.TransformVector(carRotationInPlane);
+        currentCar.transform.forward = plane.transform.TransformDirection(carRotationInPlane);
         currentCar.SetActive(true);
 
         currentCar.GetComponent<Car>().Activate(true, carCamera);

@@ -116,9 +116,12 @@ public class Jobs : SceneTest
         Route(0, 0, 1);
         Route(1, 2, 0);
         Load(1);
+        Plane.transform.localScale = new Vector3(1, 1, 2);
+        GameObject.Find("Car(Clone)").transform.rotation = Quaternion.Euler(0, 30, 0);
         Run("velocity Car(Clone) 5 0 0", "frames 1", "enter Plane(Clone) CarCollider", "enter Car(Clone) CargoPoint", "frames 2");
         Assert.Equal("Now stop the car", Text("InfoPanel/Text"));
         Vector3 carInPlane = Plane.transform.InverseTransformPoint(GameObject.Find("Car(Clone)").transform.position);
+        Vector3 headingInPlane = Plane.transform.InverseTransformDirection(GameObject.Find("Car(Clone)").transform.forward);
         Assert.False(Shown("CloseCargo"));
 
         Run("velocity Car(Clone) 0 0 0", "frames 2");
@@ -142,6 +145,8 @@ public class Jobs : SceneTest
         Assert.Equal(GameObject.Find("GreenIsland/PlaneSpawn").transform.position, Plane.transform.position);
         Vector3 carNow = Plane.transform.InverseTransformPoint(GameObject.Find("Car(Clone)").transform.position);
         Assert.True(Vector3.Distance(carInPlane, carNow) < 0.01f);
+        Vector3 headingNow = Plane.transform.InverseTransformDirection(GameObject.Find("Car(Clone)").transform.forward);
+        Assert.True(Vector3.Distance(headingInPlane, headingNow) < 0.01f);
 
         Run("enter Car(Clone) CarDestination", "frames 2");
         Assert.Equal("81", Text("WinPanel/RewardText"));

@@ -117,9 +117,9 @@ namespace UnityEngine
             return new Vector3(p.x / localScale.x, p.y / localScale.y, p.z / localScale.z);
         }
 
-        public Vector3 TransformVector(Vector3 vector)
+        public Vector3 TransformDirection(Vector3 direction)
         {
-            return TransformPoint(vector) - TransformPoint(Vector3.zero);
+            return rotation * direction;
         }
 
         public Vector3 InverseTransformDirection(Vector3 direction)
