@@ -55,7 +55,7 @@ public class LevelController: MonoBehaviour
 			// Missions without stored routes get no button and leave a null entry in missionInfo.
 			if (PlayerPrefs.HasKey("Mission_" + missionIdx + "_Start"))
 			{
-				temp = Instantiate(buttonPrefab) as GameObject;
+				temp = Instantiate(buttonPrefab);
 				temp.transform.SetParent(container, false);
 				temp.GetComponent<LevelButton>().missionIdx = missionIdx;
 				temp.GetComponent<LevelButton>().lc = this;

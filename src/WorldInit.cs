@@ -11,7 +11,7 @@ public class WorldInit : MonoBehaviour
 		{
 			// Each prefab is instantiated, then its copy is batched as a static root so it should
 			// not be moved afterwards.
-			StaticBatchingUtility.Combine(Instantiate(g) as GameObject);
+			StaticBatchingUtility.Combine(Instantiate(g));
 		}
 	}
 }
