@@ -646,10 +646,9 @@ public class GameController : MonoBehaviour {
     /// Negative amounts also reduce the reward and shop score, but they play no checkpoint sound.
     /// </summary>
     private void AddScore(int amount) {
-        int finalAmount = amount;
-        reward += finalAmount;
+        reward += amount;
 
-        ShopController.Scores += finalAmount;
+        ShopController.Scores += amount;
         scoresText.text = ShopController.Scores.ToString();
 
         if (amount > 0 && !audioSource.isPlaying) {

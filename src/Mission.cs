@@ -29,13 +29,11 @@ public class Mission
 		
 		startPointIndex = UnityEngine.Random.Range(0, airportsCount);
 
-		int tempFinish;
 		// Rerolls until the finish differs from the start; needs at least two airports to end.
 		do
 		{
-			tempFinish = UnityEngine.Random.Range(0, airportsCount);
-			finishPointIndex = tempFinish;
+			finishPointIndex = UnityEngine.Random.Range(0, airportsCount);
 		}
-		while (tempFinish == startPointIndex);
+		while (finishPointIndex == startPointIndex);
 	}
 }
